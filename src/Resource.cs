@@ -34,6 +34,18 @@ namespace Elravan.Resources
             Dispose();
         }
 
+        /// <summary>
+        /// Keeps the asset, marks the handle loaded and hands the asset to the GetAsset subscriber,
+        /// if there is one.
+        /// </summary>
+        public void ResourceLoaded(UnityEngine.Object resource)
+        {
+            Asset = resource as T;
+            _loaded = true;
+            if (_loadSubscriber != null)
+                _loadSubscriber(Asset);
+        }
+
         internal Resource(string resName)
         {
             ResourceName = resName;

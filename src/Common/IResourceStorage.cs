@@ -1,0 +1,9 @@
+namespace Elravan.Common.Resources
+{
+    /// <summary>
+    /// A storage that hands out asset handles.
+    /// </summary>
+    public interface IResourceStorage
+    {
+    }
+}
