@@ -161,6 +161,14 @@ namespace Elravan.Resources
         }
 
         /// <summary>
+        /// As a collection of asset names it counts the names, so that copying it fits them all.
+        /// </summary>
+        int ICollection<string>.Count
+        {
+            get { return _resourceNameToBundleAssociations.Count; }
+        }
+
+        /// <summary>
         /// Reports read-only even though Add and Remove change the collection.
         /// </summary>
         public bool IsReadOnly
