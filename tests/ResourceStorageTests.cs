@@ -4,7 +4,6 @@ using System.IO;
 using System.Text;
 using Elravan.Common;
 using Elravan.Common.Resources;
-using Elravan.Resources;
 using UnityEngine;
 using Xunit;
 
