@@ -138,7 +138,7 @@ namespace Elravan.Resources
         }
 
         /// <summary>
-        /// Removes all the package's names, even one that was kept for an earlier package with the
+        /// Removes the package's names, but not one that was kept for an earlier package with the
         /// same name.
         /// </summary>
         public bool Remove(Bundle item)
@@ -148,7 +148,8 @@ namespace Elravan.Resources
 
             foreach (var s in item.Resources)
             {
-                _resourceNameToBundleAssociations.Remove(s);
+                if (this[s] == item)
+                    _resourceNameToBundleAssociations.Remove(s);
             }
             _bundles.Remove(item);
             return true;

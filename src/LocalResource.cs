@@ -31,13 +31,14 @@ namespace Elravan.Resources
         }
 
         /// <summary>
-        /// GameObjects are not unloaded here because UnloadAsset does not accept them; other assets
-        /// are released and the handle can load them again.
+        /// GameObjects and components are not unloaded here because UnloadAsset does not accept
+        /// them; other assets are released and the handle can load them again.
         /// </summary>
         public void Dispose()
         {
             if (_asset != null
-                && _asset.GetType() != typeof(GameObject))
+                && _asset.GetType() != typeof(GameObject)
+                && !(_asset is Component))
             {
                 UnityEngine.Resources.UnloadAsset(_asset);
                 _asset = null;

@@ -85,7 +85,7 @@ namespace Elravan.Resources
 
         /// <summary>
         /// Null or empty names give null. Package assets get a new handle each call; a built-in
-        /// asset returns the cached handle without counting it again.
+        /// asset returns the cached handle of the same type without counting it again.
         /// </summary>
         public IResource<T> Get<T>(string name) where T : UnityEngine.Object
         {
@@ -98,7 +98,7 @@ namespace Elravan.Resources
                 return _bundleCollection[name].GetResource<T>(name);
             }
             object cashedResource;
-            if (_localResources.TryGetValue(name, out cashedResource))
+            if (_localResources.TryGetValue(name, out cashedResource) && cashedResource is IResource<T>)
             {
                 return (IResource<T>) cashedResource;
             }

@@ -114,6 +114,7 @@ namespace Elravan.Resources.Tests
             Assert.IsType<LocalResource<TextAsset>>(greeting);
             Assert.Equal("Hello", greeting.Asset.text);
             Assert.Same(greeting, _storage.Get<TextAsset>("greeting"));
+            Assert.IsType<TextAsset>(_storage.Get<UnityEngine.Object>("greeting").Asset);
 
             greeting.Dispose();
             Assert.NotSame(greeting, _storage.Get<TextAsset>("greeting"));

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine: only the members that Elravan.Resources calls.
 namespace UnityEngine
 {
-    public class MonoBehaviour : Object
+    public class MonoBehaviour : Component
     {
     }
 }
