@@ -24,7 +24,7 @@ namespace Elravan.Resources
         /// </summary>
         protected int _errorCode = -1;
 
-        protected abstract void UnloadBundle(bool ignoreFlag);
+        protected abstract void UnloadBundle(bool unloadAllLoadedObjects);
         protected abstract void LoadResources();
         protected abstract void LoadBundle();
         protected abstract bool TryLoadNow(IResourceRequest request);

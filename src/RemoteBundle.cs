@@ -86,11 +86,11 @@ namespace Elravan.Resources
             ApplyRequests();
         }
 
-        protected override void UnloadBundle(bool ignoreFlag)
+        protected override void UnloadBundle(bool unloadAllLoadedObjects)
         {
             if (_assetBundle != null)
             {
-                _assetBundle.Unload(ignoreFlag);
+                _assetBundle.Unload(unloadAllLoadedObjects);
                 _assetBundle = null;
             }
         }
