@@ -146,10 +146,10 @@ namespace Elravan.Resources
             if (!_bundles.Contains(item))
                 return false;
 
-            foreach (var s in item.Resources)
+            foreach (var resName in item.Resources)
             {
-                if (this[s] == item)
-                    _resourceNameToBundleAssociations.Remove(s);
+                if (this[resName] == item)
+                    _resourceNameToBundleAssociations.Remove(resName);
             }
             _bundles.Remove(item);
             return true;
