@@ -46,10 +46,10 @@ namespace Elravan.Resources
 
         public event Action<Bundle> BundleLoadError;
 
-        public void BundleLoadingError(Bundle error)
+        public void BundleLoadingError(Bundle bundle)
         {
             if (BundleLoadError != null)
-                BundleLoadError(error);
+                BundleLoadError(bundle);
         }
 
         public void ClearCounters()
@@ -97,10 +97,10 @@ namespace Elravan.Resources
             {
                 return _bundleCollection[name].GetResource<T>(name);
             }
-            object cashedResource;
-            if (_localResources.TryGetValue(name, out cashedResource) && cashedResource is IResource<T>)
+            object cachedResource;
+            if (_localResources.TryGetValue(name, out cachedResource) && cachedResource is IResource<T>)
             {
-                return (IResource<T>) cashedResource;
+                return (IResource<T>) cachedResource;
             }
             var localResource = new LocalResource<T>(name);
             localResource.Disposed += RemoveLocalResource;
